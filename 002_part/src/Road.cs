@@ -130,6 +130,8 @@ public class Road : MonoBehaviour
 			orientMode = ORIENTMODE.TILT;
 		else if (PlayerPrefs.GetString("Control", "Swipe") == "Swipe")
 			orientMode = ORIENTMODE.SWIPE;
+
+		startGame = true;
 	}
 
 	public UILabel scoreLabel;
@@ -438,6 +440,22 @@ public class Road : MonoBehaviour
 				Invoke("GameOver", 2);
 			this.gameObject.transform.Translate(new Vector3(0, 0, 3) * speed * Time.deltaTime / 100);
 		}
+	}
+
+	public void OnTriggerEnter(Collider other)
+	{
+		// A box taken is counted and parked at the origin, as Awake keeps them, until FixedUpdate
+		// lays it again; the shield is parked the same way.
+		if (System.Array.IndexOf(rotatingCoins, other.transform) >= 0)
+			coins++;
+		else if (other.transform == shieldObj)
+		{
+			shieldTime = 5;
+			earnedShield(true);
+		}
+		else
+			return;
+		other.transform.position = Vector3.zero;
 	}
 
 	public void earnedShield(bool status)
