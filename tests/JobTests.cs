@@ -61,7 +61,7 @@ public class JobTests
 	[Fact]
 	public void AutoListHoldsItsEndsAndLocksWhatTheBoxesDoNotPay()
 	{
-		Run("pref High Coin 10", "wait 1", "load 2", "key LeftArrow", "wait 30");
+		Run("pref High Coin 10", "wait 1", "load 2", "key LeftArrow", "swipe 200", "wait 30");
 		Assert.Equal(-5, Camera.main.transform.position.x);
 		Run("key RightArrow", "wait 30", "click");
 		SelectAuto select = Object.FindObjectsOfType<SelectAuto>()[0];
