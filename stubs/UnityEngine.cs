@@ -296,7 +296,7 @@ namespace UnityEngine
 			localRotation = localRotation * Quaternion.Euler(eulers);
 		}
 
-		public bool IsChildOf(Transform other)
+		internal bool IsChildOf(Transform other)
 		{
 			return this == other || (parent != null && parent.IsChildOf(other));
 		}
