@@ -169,15 +169,16 @@ public class JobTests
 	public void TrafficStartsAheadInTheLanesAndDrives()
 	{
 		Race();
-		foreach (TrafficController car in Object.FindObjectsOfType<TrafficController>())
+		TrafficController[] cars = Object.FindObjectsOfType<TrafficController>();
+		foreach (TrafficController car in cars)
 		{
 			Assert.Contains(car.transform.position.x, new[] { -0.3f, 0, 0.3f });
 			Assert.InRange(car.transform.position.z - 2, 5, 10);
-			float z = car.transform.position.z;
-			int speed = car.speed;
-			Run("wait 1");
-			Assert.Equal(z + speed * 3 * Time.deltaTime / 100, car.transform.position.z, 4);
 		}
+		float[] ahead = cars.Select(car => car.transform.position.z + car.speed * 3 * Time.deltaTime / 100).ToArray();
+		Run("wait 1");
+		for (int i = 0; i < cars.Length; i++)
+			Assert.Equal(ahead[i], cars[i].transform.position.z, 4);
 	}
 
 	[Fact]
