@@ -139,6 +139,11 @@ namespace UnityEngine
 		{
 			invokes.Add((owner, method, time + delay));
 		}
+
+		internal static bool IsInvoking(MonoBehaviour owner, string method)
+		{
+			return invokes.Any(i => i.owner == owner && i.method == method);
+		}
 	}
 
 	public class Object
@@ -254,6 +259,11 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time)
 		{
 			Engine.Invoke(this, methodName, time);
+		}
+
+		public bool IsInvoking(string methodName)
+		{
+			return Engine.IsInvoking(this, methodName);
 		}
 	}
 

@@ -134,6 +134,9 @@ public class JobTests
 		Assert.Equal(0.3f, road.transform.position.x);
 		Run("key LeftArrow", "wait 20");
 		Assert.Equal(0, road.transform.position.x);
+		// At speed 130 a frame's step passes the 0.03 window short of the lane.
+		Run("key RightArrow", "hold UpArrow 10", "wait 20");
+		Assert.Equal(0.3f, road.transform.position.x);
 	}
 
 	[Fact]
@@ -216,6 +219,8 @@ public class JobTests
 		Assert.Equal(PSDirect.FORWARD, manager.getDirection(back.tr, front.tr));
 		Assert.Equal(PSDirect.RIGHT, manager.getDirection(back.tr, manager.motors[2].tr));
 		Assert.Equal(0.3f, manager.getBackXpos(0.3f));
+		manager.playerObject.transform.position = new Vector3(0.3f, 0, 0);
+		Assert.Equal(0, manager.getBackXpos(0));
 	}
 
 	[Fact]

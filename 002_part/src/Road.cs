@@ -308,9 +308,10 @@ public class Road : MonoBehaviour
 			if (posDist <= 0)
 				continue;
 
-			// Within 0.03 of the next lane in that direction the car snaps onto it and returns
-			// false, which makes Update clear orientation so a swipe moves one lane.
-			if (posDist < 0.03f)
+			// Within 0.03 of the next lane in that direction, or within this frame's sideways step
+			// (the Translate in Update), the car snaps onto it and returns false, which makes Update
+			// clear orientation so a swipe moves one lane.
+			if (posDist < Mathf.Max(0.03f, orientation * orientation * 2 * speed * Time.deltaTime / 100))
 			{
 				Vector3 snapPos = this.gameObject.transform.position;
 				snapPos.x = pos;
@@ -436,7 +437,7 @@ public class Road : MonoBehaviour
 			}
 			if (speed >= 10)
 				speed -= 10;
-			else
+			else if (!IsInvoking("GameOver"))
 				Invoke("GameOver", 2);
 			this.gameObject.transform.Translate(new Vector3(0, 0, 3) * speed * Time.deltaTime / 100);
 		}

@@ -148,15 +148,15 @@ public class TrafficManager : MonoBehaviour
 	{
 		float min_dist = Mathf.Infinity;
 		float _dist = 0;
-		int index = 0;
+		int index = System.Array.IndexOf(motors, mot);
 
 		for (int i = 0; i < motors.Length; i++)
 		{
 			if (motors[i] == mot)
 				continue;
 
-			// Only a car with an exactly equal x counts as in lane; with none found, index 0 is
-			// returned, and that may be mot itself.
+			// Only a car with an exactly equal x counts as in lane; with none found, mot itself
+			// is returned.
 			if (motors[i].tr.position.x != mot.tr.position.x)
 				continue;
 			_dist = (motors[i].tr.position - mot.tr.position).magnitude;
@@ -187,9 +187,9 @@ public class TrafficManager : MonoBehaviour
 	public float getBackXpos(float xPos)
 	{
 		float playerXpos = playerObject.transform.position.x;
-		// Cars more than 0.3 away from the player in x keep their lane; otherwise they go to a
+		// Cars 0.3 or more away from the player in x keep their lane; otherwise they go to a
 		// lane the player is not heading for, chosen by the player's x range.
-		return Mathf.Abs(xPos - playerXpos) > 0.3f ? xPos : (xPos != 0 ? (playerXpos > -0.3f ? (playerXpos < 0.3f ? (playerXpos <= -0.3f || playerXpos >= 0 ? (playerXpos <= 0 || playerXpos >= 0.3f ? xPos : -0.3f) : 0.3f) : randomTwice(-0.3f, 0f)) : randomTwice(0f, 0.3f)) : randomTwice(-0.3f, 0.3f));
+		return Mathf.Abs(xPos - playerXpos) >= 0.3f ? xPos : (xPos != 0 ? (playerXpos > -0.3f ? (playerXpos < 0.3f ? (playerXpos <= -0.3f || playerXpos >= 0 ? (playerXpos <= 0 || playerXpos >= 0.3f ? xPos : -0.3f) : 0.3f) : randomTwice(-0.3f, 0f)) : randomTwice(0f, 0.3f)) : randomTwice(-0.3f, 0.3f));
 	}
 
 
