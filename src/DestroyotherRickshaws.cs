@@ -1,16 +1,12 @@
-[global::System.Serializable]
-public class DestroyotherRickshaws : global::UnityEngine.MonoBehaviour
+using UnityEngine;
+
+[System.Serializable]
+public class DestroyotherRickshaws : MonoBehaviour
 {
-    public DestroyotherRickshaws () 
-    {
-    }
-    public virtual void  Start () 
-    {
-        // Keeps this object only when its name equals the string saved under "Auto"; otherwise
-        // destroys it.
-        if(global::UnityEngine.PlayerPrefs.GetString("Auto")!=this.gameObject.name)global::UnityEngine.Object.Destroy(this.gameObject);
-    }
-    public virtual void  Main () 
-    {
-    }
+	public void Start()
+	{
+		// Keeps this object only when its name equals the string saved under "Auto"; otherwise
+		// destroys it.
+		if (PlayerPrefs.GetString("Auto") != this.gameObject.name) Destroy(this.gameObject);
+	}
 }
