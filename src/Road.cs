@@ -390,9 +390,9 @@ public class Road : MonoBehaviour
 			{
 				shieldTime -= Time.deltaTime;
 				// While shielded the car cannot leave the outer lanes at x -0.3 and 0.3.
-				float left_bor = Mathf.Clamp(this.gameObject.transform.position.x, -0.3f, 0.3f);
+				float clampedX = Mathf.Clamp(this.gameObject.transform.position.x, -0.3f, 0.3f);
 				Vector3 shieldPos = this.gameObject.transform.position;
-				shieldPos.x = left_bor;
+				shieldPos.x = clampedX;
 				this.gameObject.transform.position = shieldPos;
 			}
 			else if (shieldTime < 0)

@@ -101,8 +101,8 @@ public class SelectAuto : MonoBehaviour
 
 	public void Swipe(Touch touch)
 	{
-		float blank = touch.position.x - previousTouch.position.x;
-		if (blank > 0)
+		float deltaX = touch.position.x - previousTouch.position.x;
+		if (deltaX > 0)
 		{
 			// At the leftmost stop newPos stays -5 and curAuto is held at 0 instead of moving off
 			// the list.
@@ -114,7 +114,7 @@ public class SelectAuto : MonoBehaviour
 				curAuto--;
 			}
 		}
-		else if (blank < 0)
+		else if (deltaX < 0)
 		{
 			if (newPos >= 55)
 				curAuto = 2;
@@ -126,9 +126,9 @@ public class SelectAuto : MonoBehaviour
 		}
 	}
 
-	public void SwipebyArrow(bool dir)
+	public void SwipebyArrow(bool left)
 	{
-		if (dir == true)
+		if (left)
 		{
 			if (newPos <= -5)
 				curAuto = 0;
@@ -138,7 +138,7 @@ public class SelectAuto : MonoBehaviour
 				curAuto--;
 			}
 		}
-		else if (dir == false)
+		else
 		{
 			if (newPos >= 55)
 				curAuto = 2;

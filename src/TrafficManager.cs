@@ -120,9 +120,9 @@ public class TrafficManager : MonoBehaviour
 
 	}
 
-	public float getDist(TrafficController from1, TrafficController to2)
+	public float getDist(TrafficController from, TrafficController to)
 	{
-		return (from1.tr.position - to2.tr.position).magnitude;
+		return (from.tr.position - to.tr.position).magnitude;
 	}
 
 
@@ -189,11 +189,11 @@ public class TrafficManager : MonoBehaviour
 		float playerXpos = playerObject.transform.position.x;
 		// Cars 0.3 or more away from the player in x keep their lane; otherwise they go to a
 		// lane the player is not heading for, chosen by the player's x range.
-		return Mathf.Abs(xPos - playerXpos) >= 0.3f ? xPos : (xPos != 0 ? (playerXpos > -0.3f ? (playerXpos < 0.3f ? (playerXpos <= -0.3f || playerXpos >= 0 ? (playerXpos <= 0 || playerXpos >= 0.3f ? xPos : -0.3f) : 0.3f) : randomTwice(-0.3f, 0f)) : randomTwice(0f, 0.3f)) : randomTwice(-0.3f, 0.3f));
+		return Mathf.Abs(xPos - playerXpos) >= 0.3f ? xPos : (xPos != 0 ? (playerXpos > -0.3f ? (playerXpos < 0.3f ? (playerXpos <= -0.3f || playerXpos >= 0 ? (playerXpos <= 0 || playerXpos >= 0.3f ? xPos : -0.3f) : 0.3f) : randomOfTwo(-0.3f, 0f)) : randomOfTwo(0f, 0.3f)) : randomOfTwo(-0.3f, 0.3f));
 	}
 
 
-	public float randomTwice(float num1, float num2)
+	public float randomOfTwo(float num1, float num2)
 	{
 		return Random.value > 0.5f ? num1 : num2;
 	}
