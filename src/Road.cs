@@ -54,7 +54,7 @@ public class Road : MonoBehaviour
 		{
 			// Each road segment is one unit long, so 40 segments cover z 0 to 39; FixedUpdate
 			// keeps recycling them one unit ahead of the last placed z.
-			roadPaths[i] = Instantiate(roadPath, new Vector3(0, 0, startPositionValue), Quaternion.identity) as Transform;
+			roadPaths[i] = Instantiate(roadPath, new Vector3(0, 0, startPositionValue), Quaternion.identity);
 			startPositionValue += 1;
 		}
 		// Reset so FixedUpdate resumes placing segments from z 0; the running value marks where
@@ -62,11 +62,11 @@ public class Road : MonoBehaviour
 		startPositionValue = 0;
 		for (i = 0; i < rotatingCoins.Length; i++)
 		{
-			rotatingCoins[i] = Instantiate(rotatingCoin, new Vector3(0, 0, 0), Quaternion.identity) as Transform;
+			rotatingCoins[i] = Instantiate(rotatingCoin, Vector3.zero, Quaternion.identity);
 			startPositionValue += 1;
 		}
 
-		shieldObj = Instantiate(shieldCoin, Vector3.zero, Quaternion.identity) as Transform;
+		shieldObj = Instantiate(shieldCoin, Vector3.zero, Quaternion.identity);
 
 		startPositionValue = 0;
 		for (i = 0; i < roadSurrounding.Length; i++)
@@ -77,7 +77,7 @@ public class Road : MonoBehaviour
 		{
 			// The railing uses the same x/y offset as in FixedUpdate; change both together or
 			// recycled railings will jump sideways.
-			railingPaths[i] = Instantiate(surrouding1, new Vector3(1.146718f, 0.8252627f, startPositionValue), Quaternion.identity) as Transform;
+			railingPaths[i] = Instantiate(surrouding1, new Vector3(1.146718f, 0.8252627f, startPositionValue), Quaternion.identity);
 			startPositionValue += 1;
 		}
 
@@ -168,7 +168,7 @@ public class Road : MonoBehaviour
 	{
 		yield return new WaitForSeconds(3);
 		// Speed 120 adds 1 point and speed 240 adds 2; the cast truncates, so 180 adds 1.
-		score = (int)(score + (speed / 120));
+		score = (int)(score + (speed / min_speed));
 	}
 
 	public void FixedUpdate()
@@ -331,8 +331,6 @@ public class Road : MonoBehaviour
 		// With no saved "High Score" GetInt returns 0, so a zero score is not written.
 		if (PlayerPrefs.GetInt("High Score") < score)
 			PlayerPrefs.SetInt("High Score", score);
-
-		GameObject gameObject = GameObject.Find("PlayerManager");
 
 		int highCoin = PlayerPrefs.GetInt("High Coin", 0);
 		highCoin += coins;

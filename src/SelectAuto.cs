@@ -68,8 +68,6 @@ public class SelectAuto : MonoBehaviour
 		foreach (Touch touch in Input.touches)
 		{
 			//For Auto Swipe
-			Ray ray = Camera.main.ScreenPointToRay(touch.position);
-
 			if (touch.phase == TouchPhase.Moved || touch.phase == TouchPhase.Stationary)
 			{
 

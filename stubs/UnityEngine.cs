@@ -154,9 +154,9 @@ namespace UnityEngine
 		}
 
 		// Copies the original's object with its components into the level, as a root at position.
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Component
 		{
-			GameObject source = ((Component)original).gameObject;
+			GameObject source = original.gameObject;
 			GameObject copy = new GameObject(source.name + "(Clone)");
 			copy.tag = source.tag;
 			foreach (Component component in source.components.Skip(1))
@@ -168,7 +168,7 @@ namespace UnityEngine
 			copy.transform.position = position;
 			copy.transform.localRotation = rotation;
 			Engine.Send(copy, "Awake");
-			return copy.components[source.components.IndexOf((Component)original)];
+			return (T)copy.components[source.components.IndexOf(original)];
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Component
@@ -588,15 +588,6 @@ namespace UnityEngine
 		{
 			get { return GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>(); }
 		}
-
-		public Ray ScreenPointToRay(Vector3 position)
-		{
-			return new Ray();
-		}
-	}
-
-	public struct Ray
-	{
 	}
 
 	public struct RaycastHit
