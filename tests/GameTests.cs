@@ -5,9 +5,9 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Each test drives the game from the start's levels, as a user would, through Program.Run.
-public class JobTests
+public class GameTests
 {
-	public JobTests()
+	public GameTests()
 	{
 		Engine.Start(Levels.Build);
 	}
